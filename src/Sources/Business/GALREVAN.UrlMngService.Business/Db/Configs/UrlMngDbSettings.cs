@@ -1,0 +1,7 @@
+namespace GALREVAN.UrlMng.Db.Configs
+{
+    public class UrlMngDbSettings
+    {
+        public string ConnectionString { get; set; } = string.Empty;
+    }
+}

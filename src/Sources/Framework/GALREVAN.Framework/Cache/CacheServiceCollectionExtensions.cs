@@ -1,0 +1,15 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace GALREVAN.Framework.Cache.Integrations
+{
+    public static class CacheServiceCollectionExtensions
+    {
+        public static IServiceCollection RegisterCacheComponents(this IServiceCollection services, IConfiguration configuration)
+        {
+            services.AddMemoryCache();
+            services.AddSingleton<ICacheService, MemoryCacheService>();
+            return services;
+        }
+    }
+}
