@@ -93,6 +93,10 @@ namespace GALREVAN.UrlMngService.Tests
             Assert.Equal(_actor.UserId, byId.CreatedByUserId);
             Assert.Equal(saved.Id, byUri!.Id);
             Assert.Null(otherApp);
+
+            //a changed URI no longer answers from the cache under the old one
+            await Save(new UrlEntity() { Id = saved.Id, Uri = "/tee.html", ResponseType = "OkResult", RelatedObj = saved.RelatedObj });
+            Assert.Null(await Service(s => s.FindByUriAsync(AppId, "/shirt.html")));
         }
 
         [Fact]

@@ -87,6 +87,11 @@ namespace GALREVAN.UrlMng.Business
                 {
                     e.Id = GuidUtils.GenerateGuidFromString($"{applicationId}-{e.RelatedObj.ObjectId}-{e.Uri}");
                 }
+                var stored = await _urlMngRepository.FindAsync(applicationId, e.Id);
+                if (stored is not null)
+                {
+                    await InvalidCache(applicationId, stored.Uri);
+                }
                 await InvalidCache(applicationId, e.Uri);
             }
 
