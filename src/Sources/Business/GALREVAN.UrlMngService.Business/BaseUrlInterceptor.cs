@@ -17,7 +17,7 @@ namespace GALREVAN.UrlMng.Business
         {
             UrlGenerator = urlGenerator;
             UrlMngService = urlMngService;
-            ObjectType = "T";
+            ObjectType = nameof(T);
         }
 
         public virtual async Task Intercept(Guid applicationId, T oldEntity, T updatedEntity, RequestUser actor)

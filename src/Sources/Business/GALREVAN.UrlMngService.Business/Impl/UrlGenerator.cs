@@ -24,7 +24,7 @@ namespace GALREVAN.UrlMng.Business
 
         public Task<IEnumerable<IUrlEntity>> GenerateUrl(Guid applicationId, T baseObject, RequestUser actor)
         {
-            return GenerateUrl(applicationId, baseObject, "baseObject", actor);
+            return GenerateUrl(applicationId, baseObject, nameof(baseObject), actor);
         }
 
         public async Task<IEnumerable<IUrlEntity>> GenerateUrl(Guid applicationId, T baseObject, string objectType,
