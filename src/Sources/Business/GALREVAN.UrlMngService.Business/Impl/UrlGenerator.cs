@@ -56,7 +56,7 @@ namespace GALREVAN.UrlMng.Business
             var urlString = GenerateUri(objectType, baseObject);
             AddRelatedObjectInfo(baseObject, relatedObjInfo);
 
-            UrlEntity? generatedUri = new UrlEntity()
+            UrlEntity? url = new UrlEntity()
             {
                 Id = GuidUtils.GenerateGuidFromString($"{applicationId}-{relatedObjInfo.ObjectId}-{urlString}"),
                 Uri = urlString,
@@ -65,9 +65,8 @@ namespace GALREVAN.UrlMng.Business
             };
 
             var payload = new List<UrlEntity>();
-            if (generatedUri is not null)
+            if (url is not null)
             {
-                var url = generatedUri;
                 IEnumerable<UrlEntity>? oldUrls = null;
                 if (!string.IsNullOrEmpty(relatedObjInfo.ObjectId))
                 {
